@@ -4,7 +4,8 @@
 set -e
 cd "$(dirname "$0")"
 
-dpkg -s mono-complete cups cups-client >/dev/null 2>&1 || {
+installed=$(dpkg-query -W -f '${db:Status-Abbrev}\n' mono-complete cups cups-client 2>/dev/null | grep -c '^ii' || true)
+[ "$installed" = 3 ] || {
   apt-get update
   DEBIAN_FRONTEND=noninteractive apt-get install -y mono-complete cups cups-client
 }
