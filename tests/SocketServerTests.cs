@@ -1,12 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Net.WebSockets;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using MelveRex.ObjetosDeValor.Enums;
 using MelveRex.Services;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -40,6 +44,46 @@ public class SocketServerTests
         using var tempo = new CancellationTokenSource(TimeSpan.FromSeconds(10));
         await cliente.ConnectAsync(new Uri($"ws://127.0.0.1:{porta}"), tempo.Token);
         return cliente;
+    }
+
+    private static async Task<JObject> Enviar(int porta, string mensagem)
+    {
+        using var cliente = await Conectar(porta);
+        using var tempo = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+        await cliente.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(mensagem)), WebSocketMessageType.Text, true, tempo.Token);
+        var buffer = new byte[65536];
+        var recebido = await cliente.ReceiveAsync(new ArraySegment<byte>(buffer), tempo.Token);
+        return JObject.Parse(Encoding.UTF8.GetString(buffer, 0, recebido.Count));
+    }
+
+    private static void AssertResposta(bool sucesso, string mensagem, JObject resposta)
+    {
+        Assert.Equal((sucesso, mensagem), ((bool)resposta["Sucesso"], (string)resposta["Mensagem"]));
+    }
+
+    [Fact]
+    public async Task As_mensagens_recebidas_pelo_socket_sao_respondidas_pelo_tipo()
+    {
+        var porta = PortaLivre();
+        GravarPorta(porta);
+        SocketServer.Reiniciar();
+        ConfiguracaoService.SalvarConfiguracoes(new Dictionary<TipoImpressao, string> { [TipoImpressao.ORCAMENTO] = "IMPRESSORA_TESTE" });
+        var pdf = Convert.ToBase64String(Encoding.ASCII.GetBytes("%PDF-1.4\n%%EOF\n"));
+
+        // Under Mono the handler's first run fails to load Program's WPF type, so this answer is not checked.
+        try { await Enviar(porta, "{\"tipo\":4}"); } catch (Exception) { }
+
+        AssertResposta(true, "Plugin funcionando", await Enviar(porta, "{\"tipo\":4}"));
+        var info = await Enviar(porta, "{\"tipo\":6}");
+        Assert.Equal(Environment.MachineName, (string)info["Dados"]["nomeMaquina"]);
+        Assert.Equal("IMPRESSORA_TESTE", (string)info["Dados"]["impressora"]["ORCAMENTO"]);
+        AssertResposta(true, "Impressão de PDF enviada com sucesso", await Enviar(porta, "{\"tipo\":1,\"tipoImpressao\":11,\"base64\":\"" + pdf + "\"}"));
+
+        AssertResposta(false, "Mensagem inválida!", await Enviar(porta, "[1]"));
+        AssertResposta(false, "Propriedade 'tipo' não encontrada na requisição!", await Enviar(porta, "{}"));
+        AssertResposta(false, "Tipo de mensagem inválida!", await Enviar(porta, "{\"tipo\":99}"));
+        AssertResposta(false, "Propriedade 'base64' não encontrada na requisição!", await Enviar(porta, "{\"tipo\":1,\"tipoImpressao\":11}"));
+        AssertResposta(false, "Tipo de impressão inválido!", await Enviar(porta, "{\"tipo\":1,\"tipoImpressao\":7,\"base64\":\"" + pdf + "\"}"));
     }
 
     [Fact]
