@@ -13,7 +13,7 @@ namespace MelveRex.Tests;
 public class ConfiguracaoServiceTests
 {
     private static readonly string ConfigPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config.json");
-    private static readonly string ConfigSocketPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config-socket.json");
+    internal static readonly string ConfigSocketPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config-socket.json");
 
     [Fact]
     public void Sem_arquivo_a_configuracao_do_socket_e_127_0_0_1_8182_e_fica_gravada()

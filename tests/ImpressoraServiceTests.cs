@@ -15,8 +15,8 @@ namespace MelveRex.Tests;
 /// </summary>
 public class ImpressoraServiceTests
 {
-    private const string Fila = "IMPRESSORA_TESTE";
-    private static readonly string Pdf = Convert.ToBase64String(Encoding.ASCII.GetBytes("%PDF-1.4\n%%EOF\n"));
+    internal const string Fila = "IMPRESSORA_TESTE";
+    internal static readonly string Pdf = Convert.ToBase64String(Encoding.ASCII.GetBytes("%PDF-1.4\n%%EOF\n"));
 
     public ImpressoraServiceTests()
     {

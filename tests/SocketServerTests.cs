@@ -19,8 +19,6 @@ namespace MelveRex.Tests;
 
 public class SocketServerTests
 {
-    private static readonly string ConfigSocketPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config-socket.json");
-
     private static int PortaLivre()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -32,7 +30,7 @@ public class SocketServerTests
 
     private static void GravarPorta(int porta)
     {
-        File.WriteAllText(ConfigSocketPath, JsonConvert.SerializeObject(new[]
+        File.WriteAllText(ConfiguracaoServiceTests.ConfigSocketPath, JsonConvert.SerializeObject(new[]
         {
             new { NomeMaquina = Environment.MachineName, Ip = "127.0.0.1", Porta = porta }
         }));
@@ -67,8 +65,7 @@ public class SocketServerTests
         var porta = PortaLivre();
         GravarPorta(porta);
         SocketServer.Reiniciar();
-        ConfiguracaoService.SalvarConfiguracoes(new Dictionary<TipoImpressao, string> { [TipoImpressao.ORCAMENTO] = "IMPRESSORA_TESTE" });
-        var pdf = Convert.ToBase64String(Encoding.ASCII.GetBytes("%PDF-1.4\n%%EOF\n"));
+        ConfiguracaoService.SalvarConfiguracoes(new Dictionary<TipoImpressao, string> { [TipoImpressao.ORCAMENTO] = ImpressoraServiceTests.Fila });
 
         // Under Mono the handler's first run fails to load Program's WPF type, so this answer is not checked.
         try { await Enviar(porta, "{\"tipo\":4}"); } catch (Exception) { }
@@ -76,14 +73,14 @@ public class SocketServerTests
         AssertResposta(true, "Plugin funcionando", await Enviar(porta, "{\"tipo\":4}"));
         var info = await Enviar(porta, "{\"tipo\":6}");
         Assert.Equal(Environment.MachineName, (string)info["Dados"]["nomeMaquina"]);
-        Assert.Equal("IMPRESSORA_TESTE", (string)info["Dados"]["impressora"]["ORCAMENTO"]);
-        AssertResposta(true, "Impressão de PDF enviada com sucesso", await Enviar(porta, "{\"tipo\":1,\"tipoImpressao\":11,\"base64\":\"" + pdf + "\"}"));
+        Assert.Equal(ImpressoraServiceTests.Fila, (string)info["Dados"]["impressora"]["ORCAMENTO"]);
+        AssertResposta(true, "Impressão de PDF enviada com sucesso", await Enviar(porta, "{\"tipo\":1,\"tipoImpressao\":11,\"base64\":\"" + ImpressoraServiceTests.Pdf + "\"}"));
 
         AssertResposta(false, "Mensagem inválida!", await Enviar(porta, "[1]"));
         AssertResposta(false, "Propriedade 'tipo' não encontrada na requisição!", await Enviar(porta, "{}"));
         AssertResposta(false, "Tipo de mensagem inválida!", await Enviar(porta, "{\"tipo\":99}"));
         AssertResposta(false, "Propriedade 'base64' não encontrada na requisição!", await Enviar(porta, "{\"tipo\":1,\"tipoImpressao\":11}"));
-        AssertResposta(false, "Tipo de impressão inválido!", await Enviar(porta, "{\"tipo\":1,\"tipoImpressao\":7,\"base64\":\"" + pdf + "\"}"));
+        AssertResposta(false, "Tipo de impressão inválido!", await Enviar(porta, "{\"tipo\":1,\"tipoImpressao\":7,\"base64\":\"" + ImpressoraServiceTests.Pdf + "\"}"));
     }
 
     [Fact]
