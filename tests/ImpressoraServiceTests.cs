@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using System.Text;
+using System.Threading;
 using MelveRex.ObjetosDeValor.Enums;
 using MelveRex.ObjetosDeValor.Respostas;
 using MelveRex.Services;
@@ -51,11 +54,17 @@ public class ImpressoraServiceTests
     public void Imprimir_um_tipo_configurado_manda_o_pdf_para_a_fila()
     {
         var antes = TrabalhosNaFila();
+        var pdfsAntes = Directory.GetFiles(Path.GetTempPath(), "*.pdf");
 
         var resposta = ImpressoraService.ImprimirBase64(TipoImpressao.NFE, Pdf);
 
         Assert.True(resposta.Sucesso, resposta.Mensagem);
         Assert.Equal(antes + 1, TrabalhosNaFila());
+        // The temporary PDF and the .tmp file that reserved its name are both deleted about 8 s later.
+        var pdf = Assert.Single(Directory.GetFiles(Path.GetTempPath(), "*.pdf").Except(pdfsAntes));
+        var temporarios = new[] { pdf, Path.ChangeExtension(pdf, ".tmp") };
+        for (var i = 0; i < 150 && temporarios.Any(File.Exists); i++) Thread.Sleep(100);
+        Assert.DoesNotContain(temporarios, File.Exists);
     }
 
     [Fact]

@@ -28,25 +28,26 @@ public class SocketServerTests
         return porta;
     }
 
-    private static void GravarPorta(int porta)
+    private static void GravarPorta(int porta, params string[] origens)
     {
         File.WriteAllText(ConfiguracaoServiceTests.ConfigSocketPath, JsonConvert.SerializeObject(new[]
         {
-            new { NomeMaquina = Environment.MachineName, Ip = "127.0.0.1", Porta = porta }
+            new { NomeMaquina = Environment.MachineName, Ip = "127.0.0.1", Porta = porta, Origens = origens }
         }));
     }
 
-    private static async Task<ClientWebSocket> Conectar(int porta)
+    private static async Task<ClientWebSocket> Conectar(int porta, string origem = null)
     {
         var cliente = new ClientWebSocket();
+        if (origem != null) cliente.Options.SetRequestHeader("Origin", origem);
         using var tempo = new CancellationTokenSource(TimeSpan.FromSeconds(10));
         await cliente.ConnectAsync(new Uri($"ws://127.0.0.1:{porta}"), tempo.Token);
         return cliente;
     }
 
-    private static async Task<JObject> Enviar(int porta, string mensagem)
+    private static async Task<JObject> Enviar(int porta, string mensagem, string origem = null)
     {
-        using var cliente = await Conectar(porta);
+        using var cliente = await Conectar(porta, origem);
         using var tempo = new CancellationTokenSource(TimeSpan.FromSeconds(10));
         await cliente.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(mensagem)), WebSocketMessageType.Text, true, tempo.Token);
         var buffer = new byte[65536];
@@ -81,6 +82,12 @@ public class SocketServerTests
         AssertResposta(false, "Tipo de mensagem inválida!", await Enviar(porta, "{\"tipo\":99}"));
         AssertResposta(false, "Propriedade 'base64' não encontrada na requisição!", await Enviar(porta, "{\"tipo\":1,\"tipoImpressao\":11}"));
         AssertResposta(false, "Tipo de impressão inválido!", await Enviar(porta, "{\"tipo\":1,\"tipoImpressao\":7,\"base64\":\"" + ImpressoraServiceTests.Pdf + "\"}"));
+
+        // With origins set for this machine, a page from any other origin is closed unanswered.
+        GravarPorta(porta, "https://app.exemplo");
+        SocketServer.Reiniciar();
+        AssertResposta(true, "Plugin funcionando", await Enviar(porta, "{\"tipo\":4}", "https://app.exemplo"));
+        await Assert.ThrowsAnyAsync<Exception>(() => Enviar(porta, "{\"tipo\":4}", "https://outra.pagina"));
     }
 
     [Fact]

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace MelveRex.ObjetosDeValor;
 
 /// <summary>
@@ -12,4 +14,8 @@ public class ConfiguracaoSocket
     public string NomeMaquina { get; set; }
     public string Ip { get; set; }
     public int Porta { get; set; }
+    /// <summary>
+    /// Origins of the web pages the socket answers; with none listed, every origin is answered.
+    /// </summary>
+    public List<string> Origens { get; set; }
 }

@@ -112,10 +112,9 @@ namespace MelveRex.Services
                     string tempFilePath = null;
                     try
                     {
-                        // GetTempFileName creates an empty .tmp file and returns its path. The
-                        // .pdf path built from it is a different file, so the .tmp file stays on
-                        // disk. A path that contains ".tmp" elsewhere is also changed.
-                        tempFilePath = Path.GetTempFileName().Replace(".tmp", ".pdf");
+                        // GetTempFileName creates an empty .tmp file that reserves the name; the
+                        // .pdf beside it is the file printed, and the cleanup below deletes both.
+                        tempFilePath = Path.ChangeExtension(Path.GetTempFileName(), ".pdf");
                         File.WriteAllBytes(tempFilePath, pdfBytes);
 
                         // Tenta imprimir via PDFtoPrinter.exe
@@ -141,8 +140,16 @@ namespace MelveRex.Services
                                 {
                                     if (process != null)
                                     {
-                                        // Aguarda até 30 segundos para o processo completar
-                                        process.WaitForExit(30000);
+                                        // stderr is drained so a full pipe cannot block the tool.
+                                        process.BeginErrorReadLine();
+
+                                        // Aguarda até 30 segundos para o processo completar; depois
+                                        // disso ele é encerrado e a impressão conta como falha
+                                        if (!process.WaitForExit(30000))
+                                        {
+                                            process.Kill();
+                                            process.WaitForExit();
+                                        }
 
                                         // Only exit code 0 counts as success; any other code goes
                                         // on to the generic failure below.
@@ -173,14 +180,15 @@ namespace MelveRex.Services
                         // Limpeza do arquivo temporário com delay para evitar problemas de lock
                         if (!string.IsNullOrEmpty(tempFilePath) && File.Exists(tempFilePath))
                         {
-                            // The file is deleted 8 seconds later on a background task, because
-                            // the printing process may still have it open. If the app closes
-                            // first, the file stays.
+                            // The file, then the .tmp file that reserved its name, are deleted 8
+                            // seconds later on a background task, because the printing process
+                            // may still have the file open. If the app closes first, they stay.
                             Task.Delay(8000).ContinueWith(_ =>
                             {
                                 try
                                 {
                                     File.Delete(tempFilePath);
+                                    File.Delete(Path.ChangeExtension(tempFilePath, ".tmp"));
                                 }
                                 catch { } // Ignora erros de limpeza
                             });

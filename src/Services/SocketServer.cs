@@ -6,6 +6,7 @@ using MelveRex.ObjetosDeValor.Enums;
 using MelveRex.ObjetosDeValor.Respostas;
 using MelveRex.Windows;
 using System;
+using System.Linq;
 
 namespace MelveRex.Services
 {
@@ -23,7 +24,16 @@ namespace MelveRex.Services
             _server = new WebSocketServer(ws, true);
             _server.Start(socket =>
             {
-                socket.OnOpen = () => Log.Write("Conexão WebSocket aberta");
+                socket.OnOpen = () =>
+                {
+                    Log.Write("Conexão WebSocket aberta");
+                    // Com origens configuradas, a página de qualquer outra origem é desconectada
+                    if (configSocket.Origens?.Count > 0 && !configSocket.Origens.Contains(socket.ConnectionInfo.Origin, StringComparer.OrdinalIgnoreCase))
+                    {
+                        Log.Write($"Conexão recusada da origem: {socket.ConnectionInfo.Origin}");
+                        socket.Close();
+                    }
+                };
                 socket.OnClose = () => Log.Write("Conexão WebSocket fechada");
                 socket.OnMessage = message =>
                 {

@@ -29,8 +29,8 @@ namespace MelveRex.Windows
         }
 
         /// <summary>
-        /// Height is recalculated from the rendered message text at 96 DPI and 300 px wrap width,
-        /// matching txtMensagem's MaxWidth.
+        /// Height is recalculated from the rendered message text at the window's DPI and 300 px wrap
+        /// width, matching txtMensagem's MaxWidth.
         /// </summary>
         private void AjustarAlturaParaTexto()
         {
@@ -43,7 +43,7 @@ namespace MelveRex.Windows
                     new Typeface(txtMensagem.FontFamily, txtMensagem.FontStyle, txtMensagem.FontWeight, txtMensagem.FontStretch),
                     txtMensagem.FontSize,
                     Brushes.Black,
-                    96)
+                    VisualTreeHelper.GetDpi(this).PixelsPerDip)
                 {
                     MaxTextWidth = 300
                 };

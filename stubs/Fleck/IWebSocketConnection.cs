@@ -12,5 +12,13 @@ namespace Fleck
         Action<string> OnMessage { get; set; }
         Action<Exception> OnError { get; set; }
         Task Send(string message);
+        void Close();
+        IWebSocketConnectionInfo ConnectionInfo { get; }
+    }
+
+    public interface IWebSocketConnectionInfo
+    {
+        /// <summary>The Origin header of the upgrade request, or null when the client sent none.</summary>
+        string Origin { get; }
     }
 }

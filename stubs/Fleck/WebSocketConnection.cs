@@ -12,13 +12,14 @@ using System.Threading.Tasks;
 
 namespace Fleck
 {
-    internal class WebSocketConnection : IWebSocketConnection
+    internal class WebSocketConnection : IWebSocketConnection, IWebSocketConnectionInfo
     {
         private const string HandshakeGuid = "258EAFA5-E914-47DA-95CA-C5AB0DC85B11";
 
         private readonly TcpClient _client;
         private readonly SemaphoreSlim _sending = new SemaphoreSlim(1);
         private WebSocket _socket;
+        private volatile bool _closed;
 
         public WebSocketConnection(TcpClient client)
         {
@@ -29,6 +30,17 @@ namespace Fleck
         public Action OnClose { get; set; } = () => { };
         public Action<string> OnMessage { get; set; } = _ => { };
         public Action<Exception> OnError { get; set; } = _ => { };
+        public IWebSocketConnectionInfo ConnectionInfo => this;
+        public string Origin { get; private set; }
+
+        /// <summary>
+        /// Drops the connection; no message that arrives on it afterwards is handed on.
+        /// </summary>
+        public void Close()
+        {
+            _closed = true;
+            _client.Close();
+        }
 
         public async Task Send(string message)
         {
@@ -73,14 +85,14 @@ namespace Fleck
 
                     message.Write(buffer, 0, result.Count);
                     if (!result.EndOfMessage) continue;
-                    if (result.MessageType == WebSocketMessageType.Text)
+                    if (result.MessageType == WebSocketMessageType.Text && !_closed)
                         OnMessage(Encoding.UTF8.GetString(message.ToArray()));
                     message.SetLength(0);
                 }
             }
             catch (Exception e)
             {
-                OnError(e);
+                if (!_closed) OnError(e);
             }
             finally
             {
@@ -92,7 +104,7 @@ namespace Fleck
         /// <summary>
         /// Reads the HTTP upgrade request and answers it with the Sec-WebSocket-Accept of its key.
         /// </summary>
-        private static async Task<bool> Handshake(NetworkStream stream)
+        private async Task<bool> Handshake(NetworkStream stream)
         {
             var request = new StringBuilder();
             var oneByte = new byte[1];
@@ -104,6 +116,8 @@ namespace Fleck
 
             var key = Regex.Match(request.ToString(), @"Sec-WebSocket-Key:\s*(\S+)", RegexOptions.IgnoreCase);
             if (!key.Success) return false;
+            var origin = Regex.Match(request.ToString(), @"^Origin:[ \t]*(.*?)\r$", RegexOptions.IgnoreCase | RegexOptions.Multiline);
+            Origin = origin.Success ? origin.Groups[1].Value : null;
 
             string accept;
             using (var sha1 = SHA1.Create())
