@@ -29,8 +29,8 @@ namespace MelveRex.Windows
         }
 
         /// <summary>
-        /// Height is recalculated from the rendered message text at the window's DPI and 300 px wrap
-        /// width, matching txtMensagem's MaxWidth.
+        /// Height is recalculated from the rendered message text at the window's DPI, wrapped at
+        /// txtMensagem's MaxWidth.
         /// </summary>
         private void AjustarAlturaParaTexto()
         {
@@ -45,7 +45,7 @@ namespace MelveRex.Windows
                     Brushes.Black,
                     VisualTreeHelper.GetDpi(this).PixelsPerDip)
                 {
-                    MaxTextWidth = 300
+                    MaxTextWidth = txtMensagem.MaxWidth
                 };
 
                 var textHeight = formattedText.Height;
